@@ -66,7 +66,7 @@ public class HandlerBuyNow : HandlerBase
         }
 
         string sandboxUrl = "https://www.sandbox.paypal.com/cgi-bin/webscr";
-        string productionUrl = "https://www.paypal.com/cgi-bin/webscr";
+        string productionUrl = System.Configuration.ConfigurationManager.AppSettings["PayPalUrl"];
         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(productionUrl);
         // Set values for the request back
         request.Method = "POST";
@@ -96,6 +96,7 @@ public class HandlerBuyNow : HandlerBase
 
         // Read the response back from Paypal
         System.Net.WebResponse response = request.GetResponse();
+        response.Close();
         string result = "success";
         string jsonResult = ToJson(result);
         _result =  ToJson(result);

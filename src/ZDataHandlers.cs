@@ -361,9 +361,7 @@ using System.Data.Sql;
 
             // declare the utility class
             SqlUtil sUtil = new SqlUtil();
-            // Reads the "RSSFeeds" connection string entry, not "RSSFeedsConnectionString". A
-            // missing entry throws here, outside the try.
-            sUtil.ZConnStr = ConfigurationManager.ConnectionStrings["RSSFeeds"].ConnectionString;
+            sUtil.ZConnStr = ConfigurationManager.ConnectionStrings["RSSFeedsConnectionString"].ConnectionString;
             // creat the new dataset
             DataSet ds = new DataSet();
             // Exceptions from the stored procedure are caught and discarded, and the caller is not
