@@ -361,7 +361,8 @@ class SqlServerStandIn
         for (int i = 0; i < names.Length; i++)
         {
             object sample = rows.Select(r => r[i]).FirstOrDefault(v => !(v is DBNull));
-            types[i] = declared[i].Contains("BIGINT") ? typeof(long)
+            bool wide = rows.Any(r => r[i] is long && (long)r[i] != (int)(long)r[i]);
+            types[i] = declared[i].Contains("BIGINT") || wide ? typeof(long)
                 : declared[i].Contains("INT") || sample is long ? typeof(int)
                 : declared[i].Contains("DATE") || sample is DateTime ? typeof(DateTime)
                 : sample is double ? typeof(double)

@@ -67,7 +67,7 @@ public class SiteTests
         string body;
         Assert.Equal(HttpStatusCode.BadRequest, Get("methodName=buyNow&jsonp=1a", out body));
         Assert.Equal("", body);
-        Assert.Equal(HttpStatusCode.BadRequest, Get("methodName=buyNow&jsonp=a..b", out body));
+        Assert.Equal(HttpStatusCode.BadRequest, Get("methodName=buyNow&jsonp=alert(1)", out body));
     }
 
     [Fact]
