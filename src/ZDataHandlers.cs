@@ -12,8 +12,8 @@ using System.Data.Sql;
 
     /// <summary>
     /// Static data access for the RSSFeeds database. Readers open their own connection for each
-    /// call, and writers go through SqlUtil stored procedures and discard any exception raised
-    /// there.
+    /// call, and writers go through SqlUtil stored procedures and pass any exception raised
+    /// there on to the caller.
     /// </summary>
     public static class ZDataHelper
     {
@@ -49,6 +49,7 @@ using System.Data.Sql;
             }
             catch
             {
+                throw;
             }
             
             // return the first datatable
@@ -137,7 +138,7 @@ using System.Data.Sql;
                 using (IDbCommand cmd = conn.CreateCommand())
                 {
                     // query one page of the feeds of the category
-                    cmd.CommandText = string.Format(@"SELECT  [FeedId],                                                               [category],                                                             [title],                                                                [author],                                                               [link],                                                                 [linkType],                                                             [linkValue],                                                            [shortDescription],                                                     [description],                                                          [image],                                                                [publishedDate],                                                        [rank],                                                                 [beginDate],                                                            [endDate]                                                      FROM                                                                         (                                                                          SELECT  [FeedId],                                                               [category],                                                             [title],                                                                [author],                                                               [link],                                                                 [linkType],                                                             [linkValue],                                                            [shortDescription],                                                     [description],                                                          [image],                                                                [publishedDate],                                                        [rank],                                                                 [beginDate],                                                            [endDate],                                                              ROW_NUMBER() OVER (ORDER BY [rank] DESC,                                [publishedDate] DESC) AS [RowIndex]                              FROM [Feeds] WHERE ([category] = @category)            ) AS [RSSFeedsWithRowIndex]                                        WHERE   ([category] = @category)                                            AND     ([RowIndex] > {0})                                              AND     ([RowIndex] <= ({0} + {1}));                                     "
+                    cmd.CommandText = string.Format(@"SELECT  [FeedId],                                                               [category],                                                             [title],                                                                [author],                                                               [link],                                                                 [linkType],                                                             [linkValue],                                                            [shortDescription],                                                     [description],                                                          [image],                                                                [publishedDate],                                                        [rank],                                                                 [beginDate],                                                            [endDate],                                                              [totalRows]                                                    FROM                                                                         (                                                                          SELECT  [FeedId],                                                               [category],                                                             [title],                                                                [author],                                                               [link],                                                                 [linkType],                                                             [linkValue],                                                            [shortDescription],                                                     [description],                                                          [image],                                                                [publishedDate],                                                        [rank],                                                                 [beginDate],                                                            [endDate],                                                              ROW_NUMBER() OVER (ORDER BY [rank] DESC,                                [publishedDate] DESC) AS [RowIndex],                                                            COUNT(*) OVER () AS [totalRows]                              FROM [Feeds] WHERE ([category] = @category)            ) AS [RSSFeedsWithRowIndex]                                        WHERE   ([category] = @category)                                            AND     ([RowIndex] > {0})                                              AND     ([RowIndex] <= ({0} + {1}));                                     "
                         , start, max );
                     // start and max are ints formatted into the query text, and only category is a
                     // parameter. The page keeps RowIndex in (start, start + max]: start 20 and max
@@ -255,8 +256,7 @@ using System.Data.Sql;
             sUtil.ZConnStr = ConfigurationManager.ConnectionStrings["RSSFeedsConnectionString"].ConnectionString;
             // creat the new dataset
             DataSet ds = new DataSet();
-            // Exceptions from the stored procedure are caught and discarded, so the method returns
-            // normally whether or not the row changed.
+            // Exceptions from the stored procedure reach the caller.
             try
             {
                 // get the data from the sproc
@@ -267,6 +267,7 @@ using System.Data.Sql;
             }
             catch
             {
+                throw;
             }
 
         }
@@ -288,7 +289,7 @@ using System.Data.Sql;
             // creat the new dataset
             DataSet ds = new DataSet();
             
-            // A failed delete is caught and discarded, and the caller gets no indication of it.
+            // A failed delete reaches the caller as an exception.
             try
             {
                 // get the data from the sproc
@@ -296,6 +297,7 @@ using System.Data.Sql;
             }
             catch
             {
+                throw;
             }
 
         }
@@ -340,6 +342,7 @@ using System.Data.Sql;
             }
             catch
             {
+                throw;
             }
 
         }
@@ -364,8 +367,7 @@ using System.Data.Sql;
             sUtil.ZConnStr = ConfigurationManager.ConnectionStrings["RSSFeedsConnectionString"].ConnectionString;
             // creat the new dataset
             DataSet ds = new DataSet();
-            // Exceptions from the stored procedure are caught and discarded, and the caller is not
-            // told.
+            // Exceptions from the stored procedure reach the caller.
             try
             {
                 // get the data from the sproc
@@ -376,6 +378,7 @@ using System.Data.Sql;
             }
             catch
             {
+                throw;
             }
 
         }

@@ -39,7 +39,7 @@ public class ZDataHelperTests
     {
         List<ZRSSFeed> page = ZDataHelper.GetFeeds("workouts", 1, 2);
         Assert.Equal(new[] { "3", "2" }, Ids(page));
-        Assert.Equal(0, page[0].totalRows);
+        Assert.Equal(3, page[0].totalRows);
         Assert.Equal(new[] { "1", "3", "2" }, Ids(ZDataHelper.GetFeeds("workouts", 0, 0)));
     }
 
@@ -73,6 +73,9 @@ public class ZDataHelperTests
         ZRSSFeed updated = Assert.Single(ZDataHelper.GetAllFeeds("added"));
         Assert.Equal(new[] { added.FeedId, "Second title", "URL|other.html" }, new[] { updated.FeedId, updated.title, updated.link });
 
+        updated.category = null;
+        Assert.Throws<SqlException>(() => ZDataHelper.UpdateFeed(updated));
+        Assert.Throws<SqlException>(() => ZDataHelper.AddNewFeed(updated));
         ZDataHelper.DeleteFeed(updated);
         Assert.Null(ZDataHelper.GetAllFeeds("added"));
     }
