@@ -40,8 +40,6 @@ using System.Data.Sql;
             // declare the utility class
             SqlUtil sUtil = new SqlUtil();
             sUtil.ZConnStr = ConfigurationManager.ConnectionStrings["RSSFeedsConnectionString"].ConnectionString;
-            // creat the new dataset
-            DataSet myDS = new DataSet();
             try
             {
                 // get the data from the sproc
@@ -63,8 +61,6 @@ using System.Data.Sql;
             // With cat equal to "ALL" every row is returned; otherwise only rows whose category
             // equals cat exactly. Rows are ordered by rank, then publishedDate, both descending.
             List<ZRSSFeed> feeds = new List<ZRSSFeed>();
-            List<string> feedIds = new List<string>();
-            int i = 0;
 
             using (IDbConnection conn = CreateConnection(connRSSFeeds))
             {
@@ -124,8 +120,6 @@ using System.Data.Sql;
             // is the page size. "ALL" has no special meaning here, so only an exact category match
             // is paged.
             List<ZRSSFeed> feeds = new List<ZRSSFeed>();
-            List<string> feedIds = new List<string>();
-            int i = 0;
 
             // A page size of zero or less falls back to 50 rows.
             if (max <= 0)
@@ -286,8 +280,6 @@ using System.Data.Sql;
             // declare the utility class
             SqlUtil sUtil = new SqlUtil();
             sUtil.ZConnStr = ConfigurationManager.ConnectionStrings["RSSFeedsConnectionString"].ConnectionString;
-            // creat the new dataset
-            DataSet ds = new DataSet();
             
             // A failed delete reaches the caller as an exception.
             try
