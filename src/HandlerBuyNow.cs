@@ -9,7 +9,6 @@ using System.IO;
 public class HandlerBuyNow : HandlerBase
 {
     private string _result;
-    private HttpContext _context;
     
 
     public override string Output
@@ -22,7 +21,6 @@ public class HandlerBuyNow : HandlerBase
     public HandlerBuyNow(HttpContext context)
         : base(context)
     {
-        _context = context;
         
     }
 
@@ -65,28 +63,14 @@ public class HandlerBuyNow : HandlerBase
             email = CurrentRequest.Params["email"];
         }
 
-        string sandboxUrl = "https://www.sandbox.paypal.com/cgi-bin/webscr";
         string productionUrl = System.Configuration.ConfigurationManager.AppSettings["PayPalUrl"];
         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(productionUrl);
         // Set values for the request back
         request.Method = "POST";
         request.ContentType = "application/x-www-form-urlencoded";
 
-        StringBuilder sb = new StringBuilder();
-        sb.Append("&cmd=_xclick");
-        sb.Append("&business=merchant@shop.example");
-        sb.Append("&item_name=Wild Workout App");
-        sb.Append("&amount=0.99");
-        sb.Append("&currency_code=USD");
-        sb.Append("&custom=123");
-        sb.Append("&address1=address1");
-        sb.Append("&address2=address2");
-
-      
         string param = "cmd=_xclick&amount=0.99&mc_currency=USD&email=buyer@mail.example&business=merchant@shop.example&item_number=1&first_name=John&last_name=Doe&residence_country=USA";
         byte[] requestData = Encoding.UTF8.GetBytes(param);
-        
-        byte[] dataStream = requestData;
         request.ContentLength = requestData.Length ;
      
         // Get and write an outstream to paypal
@@ -98,7 +82,6 @@ public class HandlerBuyNow : HandlerBase
         System.Net.WebResponse response = request.GetResponse();
         response.Close();
         string result = "success";
-        string jsonResult = ToJson(result);
         _result =  ToJson(result);
     } 
         
