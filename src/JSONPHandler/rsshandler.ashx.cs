@@ -36,13 +36,11 @@ namespace JSONPHandler
                     // data;.
                     if (!string.IsNullOrEmpty(callback))
                     {
-                        string line = string.Format(CultureInfo.CurrentCulture, "{0}({1}, '{2}');", callback, handler.Output, handler.MethodName);
-                        output += line;
+                        output = string.Format(CultureInfo.CurrentCulture, "{0}({1}, '{2}');", callback, handler.Output, handler.MethodName);
                     }
                     else
                     {
-                        string line = string.Format(CultureInfo.CurrentCulture, "var {0} = {1};", handler.MethodName, handler.Output);
-                        output = line;
+                        output = string.Format(CultureInfo.CurrentCulture, "var {0} = {1};", handler.MethodName, handler.Output);
                     }
                     
                     
