@@ -33,8 +33,8 @@ public class HandlerCustomerList : HandlerBase
         }
         string sortColumn = CurrentRequest.Params["sortColumn"];
         string sortOrder = CurrentRequest.Params["sortOrder"];
-        PagedResult<Customer> _customerPagedResult = DataHelper.GetCustomerList(start, max, sortColumn, sortOrder);
-        _result = ToJson(_customerPagedResult); 
+        PagedResult<Customer> customerPagedResult = DataHelper.GetCustomerList(start, max, sortColumn, sortOrder);
+        _result = ToJson(customerPagedResult); 
     }
 
    
